@@ -1,0 +1,273 @@
+using drasara.Implementation;
+using drasara.UI;
+using SQLiteHelper;
+using System;
+using System.CodeDom.Compiler;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using System.Windows.Markup;
+
+namespace drasara.winForm
+{
+    /// <summary>
+    /// Interaction logic for Security.xaml
+    /// </summary>
+    public partial class Security : Window
+    {
+        private UserControl custom;
+        drasara.Implementation.Allsettings als = new Allsettings();
+        SQLiteOperations SQL_opt = new SQLiteOperations();
+        SQLiteDatabase SQL_data = new SQLiteDatabase();
+        DataTable Dt_settselect = new DataTable();
+        DataTable Dt_settingtable = new DataTable();
+        string passwdpotection = "";
+        #region --------------------------- UI --> Main UI Linking -----------------
+        public Security(UserControl s, string pass)
+        {
+            try
+            {
+                this.InitializeComponent();
+                Dt_settselect = SQL_opt.operation_Select("select * from user_details");
+                txtBPwd.Focusable = true;
+                if (s != null && pass == "chgpass")
+                {
+                    txtchpwd.Text = Properties.Resources.ChangeYourPassword;
+                    txtcontent.Text = Properties.Resources.passwordstring1;
+                    txtsmcont.Visibility = Visibility.Hidden;
+                    txtBPwd.Text = Properties.Resources.NewPassword;
+                    btnsave.Text = Properties.Resources.Save;
+                    txtConfirmPwd.Text = Properties.Resources.ConfirmPassword + ": ";
+                    txtchpwd.Text = Properties.Resources.ChangeYourPassword;
+                    txtConfirmPwd.Visibility = Visibility.Visible;
+                    txtchpwd.Visibility = Visibility.Visible;
+
+                    custom = s;
+                }
+                else if (!(Dt_settselect.Rows.Count > 0))
+                {
+                    txtchpwd.Text = Properties.Resources.CreateYourPassword;
+                    txtcontent.Text = Properties.Resources.passwordstring4;
+                    txtsmcont.Visibility = Visibility.Hidden;
+                    txtBPwd.Text = Properties.Resources.EnterPassword;
+                    txtConfirmPwd.Visibility = Visibility.Visible;
+                    btnsave.Text = "OK";
+                    txtchpwd.Visibility = Visibility.Visible;
+                    txtConfirmPwd.Text = Properties.Resources.ConfirmPassword + ": ";
+                    custom = s;
+                }
+                else
+                {
+                    if (txtsmcont.Text == Properties.Resources.Doyouwanttocontinue)
+                    {
+                        txtchpwd.Text = Properties.Resources.Authorization;
+                        pwdcontxt.Visibility = Visibility.Hidden;
+                        txtConfirmPwd.Visibility = Visibility.Hidden;
+                        custom = s;
+                    }
+                    else
+                    {
+                        if (Dt_settselect.Rows.Count > 0)
+                        {
+                            txtchpwd.Text = Properties.Resources.Authorization;
+                            txtcontent.Text = Properties.Resources.passwordstring2;
+                            txtsmcont.Text = Properties.Resources.Doyouwanttocontinue;
+                            pwdcontxt.Visibility = Visibility.Hidden;
+                            txtConfirmPwd.Visibility = Visibility.Hidden;
+                            
+                            txtBPwd.Text = Properties.Resources.EnterPassword;
+                            txtConfirmPwd.Visibility = Visibility.Hidden;
+                            btnsave.Text = Properties.Resources.ok;
+                            custom = s;
+                        }
+                        else {
+                            txtBPwd.Text = Properties.Resources.EnterPassword;
+                            txtConfirmPwd.Visibility = Visibility.Visible;
+                            btnsave.Text = Properties.Resources.ok;
+                            custom = s;
+                            txtchpwd.Visibility = Visibility.Visible;
+                            txtConfirmPwd.Visibility = Visibility.Hidden;
+                            txtBPwd.Visibility = Visibility.Hidden;
+                        }
+                    }
+                }
+            }
+            catch (Exception ex) { }
+            GC.Collect();
+            MemoryManagement.FlushMemory();
+        }
+        #endregion --------------------------- UI --> Main UI Linking -----------------
+
+        public void matchPass()
+        {
+            try
+            {
+                Othersettings.loadControl(custom);
+                this.Hide();
+            }
+            catch (Exception ex) { }
+                MemoryManagement.FlushMemory();
+        }
+        #region --------------------------- UI --> Main UI Button Panel-----------------
+        private void Button_Click_2(object sender, MouseButtonEventArgs e)
+        {
+
+        }
+        #endregion --------------------------- UI --> Main UI Button Panel-----------------
+        
+        #region --------------------------- UI --> Main UI Button Panel-----------------
+        private void Button_Click_1(object sender, MouseButtonEventArgs e)
+        {
+
+        }
+
+        private void pwdcontxt_KeyDown(object sender, KeyEventArgs e)
+        {
+            if (e.Key == Key.Return && pwdtxt.Password != "")
+            {
+                credentialInfo();
+            }
+        }
+
+        private void pwdtxt_KeyDown(object sender, KeyEventArgs e)
+        {
+            if (e.Key == Key.Return && pwdtxt.Password != "")
+            {
+                credentialInfo();
+            }
+        }
+        #endregion --------------------------- UI --> Main UI Button Panel-----------------
+        public void credentialInfo()
+        {
+            try
+            {
+                string str;
+                if (pwdtxt.Password == "")
+                {
+                    str = msgboxnotice.ShowBox(Properties.Resources.Warning, Properties.Resources.PleaseEnter + Properties.Resources.Password);
+                }
+                else {
+                    if (!(Dt_settselect.Rows.Count > 0))
+                    {
+                        if (pwdtxt.Password != pwdcontxt.Password)
+                        {
+                            str = msgboxnotice.ShowBox(Properties.Resources.Warning, Properties.Resources.Passwordandconfirmpassworddoesnotmatch);
+                            return;
+                        }
+                        else
+                        {
+                            
+                            Dictionary<string, string> pairs = new Dictionary<string, string>();
+                            string pwd = EncryptStrings.Encrypt(pwdtxt.Password.ToString(), "ENCRYPTION_KEY_PLACEHOLDER");
+                            string cnfpwd = EncryptStrings.Encrypt(pwdcontxt.Password.ToString(), "ENCRYPTION_KEY_PLACEHOLDER");
+                            pairs.Add("password", pwd.ToString());
+                            pairs.Add("cnf_password", cnfpwd.ToString());
+                            string q = "";
+                            q = q + ";Insert into user_details(password,cnf_password) values('" + pwd.Replace("'", "''") + "','" + cnfpwd.Replace("'", "''") + "')";
+                            string del_query = "delete from user_details;VACUUM;";
+                            q = del_query + ";" + q;
+                            int nQuery = SQL_data.ExecuteNonQuery(q);
+                            
+                            if (nQuery >= 0)
+                            {
+                                str = msgboxnotice.ShowBox("", Properties.Resources.PasswordCreateSuccessfully);
+                                matchPass();
+                            }
+                            else
+                            {
+                                str = msgboxnotice.ShowBox(Properties.Resources.Warning, Properties.Resources.passwordstring3);
+                                return;
+                            }
+                            this.Close();
+                        }
+
+                    }
+                    else if (Dt_settselect.Rows.Count > 0 && txtBPwd.Text == Properties.Resources.EnterPassword)
+                    {
+                        string pwd = EncryptStrings.Encrypt(pwdtxt.Password.ToString(), "ENCRYPTION_KEY_PLACEHOLDER");
+                        DataTable fulldetailss = new DataTable();
+                        fulldetailss = SQL_opt.operation_Select("select * from user_details where password='" + pwd.Replace("'", "''") + "'");
+                        if (fulldetailss.Rows.Count > 0)
+                        {
+                            matchPass();
+                        }
+                        else
+                        {
+                            str = msgboxnotice.ShowBox(Properties.Resources.Warning, Properties.Resources.Entervalidpassword);
+                            return;
+                        }
+                    }
+                    else if (Dt_settselect.Rows.Count > 0 && txtBPwd.Text == Properties.Resources.NewPassword)
+                    {
+                        if (pwdtxt.Password != pwdcontxt.Password)
+                        {
+                            str = msgboxnotice.ShowBox(Properties.Resources.Warning, Properties.Resources.Passwordandconfirmpassworddoesnotmatch);
+                            return;
+                        }
+                        else
+                        {
+                            
+                            Dictionary<string, string> pairs = new Dictionary<string, string>();
+                            string pwd = EncryptStrings.Encrypt(pwdtxt.Password.ToString(), "ENCRYPTION_KEY_PLACEHOLDER");
+                            string cnfpwd = EncryptStrings.Encrypt(pwdcontxt.Password.ToString(), "ENCRYPTION_KEY_PLACEHOLDER");
+                           
+                            pairs.Add("password", pwd.ToString());
+                            pairs.Add("cnf_password", cnfpwd.ToString());
+                            string q = "";
+                           
+                            for (int i = 0; i < pairs.Count; i++)
+                            {
+                                KeyValuePair<string, string> pair1 = pairs.ElementAt(i);
+                                string paswd = pwd;
+                                string cnfpasd = cnfpwd;
+                                q = q + ";" +
+                                "update User_details set password='" + pwd.Replace("'", "''") + "',cnf_password='" + cnfpwd.Replace("'", "''") + "'";
+                            }
+                            q = q.Remove(0, 1);
+                            int nQuery = SQL_data.ExecuteNonQuery(q);
+                            if (nQuery >= 0)
+                            {
+                                
+                                str = msgboxnotice.ShowBox("", Properties.Resources.PasswordCreateSuccessfully);
+                                matchPass();
+                            }
+                            else
+                            {
+                                str = msgboxnotice.ShowBox(Properties.Resources.Warning, Properties.Resources.SomeerroroccuredPleasetryagain);
+                                return;
+                            }
+                            this.Close();
+                        }
+                        
+                    }
+                }
+            }
+            catch { }
+           
+        }
+
+        
+        private void grid_ok_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            try
+            {
+                credentialInfo();
+            }
+            catch (Exception ex) { }
+            MemoryManagement.FlushMemory();
+        }
+
+        private void grid_cancel_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            try
+            {
+                Close();
+            }
+            catch (Exception ex) { }
+            MemoryManagement.FlushMemory();
+        }
+    }
+}
