@@ -18,6 +18,10 @@ namespace drasara
     {
         private Thread loadingThread;
         private Thread th_new;
+        /// <summary>
+        /// The product's key under HKLM, which holds the demo scan and fixed-items values.
+        /// </summary>
+        public const string ProductKey = "Software\\Garrozo\\Advanced Antimalware Pro";
         Othersettings objset = new Othersettings();
         SQLiteOperations SQL_opt = new SQLiteOperations();
         SQLiteDatabase SQL_data = new SQLiteDatabase();
@@ -145,7 +149,7 @@ namespace drasara
             {
                 this.Dispatcher.Invoke(new Action(() =>
                 {
-                    winForm.Downloadpopup dp = new winForm.Downloadpopup();
+                    controls.Download dp = new controls.Download();
                     dp.Show();
                 }));
             }

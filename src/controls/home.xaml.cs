@@ -1,5 +1,4 @@
 using drasara.Implementation;
-using drasara.models;
 using Microsoft.Win32;
 using System;
 using System.Data;

@@ -1,5 +1,4 @@
 using drasara.Implementation;
-using drasara.UI;
 using SQLiteHelper;
 using System;
 using System.CodeDom.Compiler;

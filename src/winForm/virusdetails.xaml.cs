@@ -1,4 +1,5 @@
 using Ionic.Zip;
+using ZipFile = Ionic.Zip.ZipFile;
 using Ionic.Zlib;
 using Microsoft.Win32;
 using System;
