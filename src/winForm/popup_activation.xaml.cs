@@ -96,13 +96,14 @@ namespace drasara.winForm
         {
             try
             {
-                // The overlay on the main window stays visible behind the modal Activation dialog.
-                // ShowDialog blocks until that dialog closes.
+                // The overlay on the main window stays visible behind the modal Activation dialog,
+                // until that dialog closes.
                 Close();
                 var win = (MainWindow)Application.Current.MainWindow;
                 win.grdopa.Visibility = Visibility.Visible;
                 var activation = new Activation() { Owner = win };
                 activation.ShowDialog();
+                win.grdopa.Visibility = Visibility.Hidden;
             }
             catch
             {
