@@ -1,6 +1,6 @@
 // Stand-in for the vendor's SOAP web service (update check, licence server, customer record),
-// which cannot be had. One class serves the main and fallback addresses that the screens name:
-// WSPCsecurity, WSUltrahealIP and WSGarrozoIP. The licence server always refuses.
+// which cannot be had. One class serves the main and fallback addresses that the screens name,
+// the three namespaces below. The licence server always refuses.
 using System;
 using System.Data;
 using System.Net;
