@@ -183,7 +183,7 @@ namespace drasara
                             key1.SetValue("Icon", Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86) + "\\Advanced Antimalware Pro\\favicon.ico");
 
                             Microsoft.Win32.RegistryKey key2x64 = Microsoft.Win32.Registry.ClassesRoot.CreateSubKey(registrypathx64);
-                            key2x64.SetValue("", Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86) + "\\Advanced Antimalware Pro\\drasara.exe %1");
+                            key2x64.SetValue("", Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86) + "\\Advanced Antimalware Pro\\drasara.exe \"%1\"");
 
                         }
                         else if (System.IO.Directory.Exists(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles)))
@@ -193,7 +193,7 @@ namespace drasara
                             key1.SetValue("Icon", Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles) + "\\Advanced Antimalware Pro\\favicon.ico");
 
                             Microsoft.Win32.RegistryKey key2 = Microsoft.Win32.Registry.ClassesRoot.CreateSubKey(registrypathx64);
-                            key2.SetValue("", Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles) + "\\Advanced Antimalware Pro\\drasara.exe %1");
+                            key2.SetValue("", Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles) + "\\Advanced Antimalware Pro\\drasara.exe \"%1\"");
 
                         }
 
