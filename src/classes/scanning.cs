@@ -47,6 +47,8 @@ namespace drasara.classes
             }
             string registertype = "Demo Version";
             string expirystatus = "Demo Version";
+            // The key with which Activation stores the row.
+            const string key = "ENCRYPTION_KEY_PLACEHOLDER";
             DataTable licence = db.GetDataTable("select Program_Name, Expiry_Date, Email from Activation");
             Scan.email = licence.Rows.Count > 0 ? licence.Rows[0]["Email"].ToString() : "";
             if (licence.Rows.Count > 0)
@@ -55,10 +57,10 @@ namespace drasara.classes
                 expirystatus = "expiry";
                 try
                 {
-                    DateTime expiry = DateTime.Parse(EncryptStrings.Decrypt(licence.Rows[0]["Expiry_Date"].ToString(), "ENCRYPTION_KEY_PLACEHOLDER"), CultureInfo.InvariantCulture);
+                    DateTime expiry = DateTime.Parse(EncryptStrings.Decrypt(licence.Rows[0]["Expiry_Date"].ToString(), key), CultureInfo.InvariantCulture);
                     if (expiry >= DateTime.Now)
                     {
-                        registertype = EncryptStrings.Decrypt(licence.Rows[0]["Program_Name"].ToString(), "ENCRYPTION_KEY_PLACEHOLDER");
+                        registertype = EncryptStrings.Decrypt(licence.Rows[0]["Program_Name"].ToString(), key);
                         expirystatus = "";
                     }
                 }
