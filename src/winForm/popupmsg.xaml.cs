@@ -19,17 +19,17 @@ namespace drasara.winForm
             InitializeComponent();
             btnvalue = "";
             Title = title;
-            Show(txttitle, title);
-            Show(txtsubtitle, subtitle);
-            Show(txtcontent, content);
-            Show(txtquestion, question);
+            ShowText(txttitle, title);
+            ShowText(txtsubtitle, subtitle);
+            ShowText(txtcontent, content);
+            ShowText(txtquestion, question);
             btnfirst.Content = firstButton;
             btnfirst.Visibility = firstButton == string.Empty ? Visibility.Collapsed : Visibility.Visible;
             btnsecond.Content = secondButton;
             btnsecond.Visibility = secondButton == string.Empty ? Visibility.Collapsed : Visibility.Visible;
         }
 
-        private static void Show(TextBlock block, string text)
+        private static void ShowText(TextBlock block, string text)
         {
             block.Text = text;
             block.Visibility = text == string.Empty ? Visibility.Collapsed : Visibility.Visible;
