@@ -67,11 +67,16 @@ namespace drasara.classes
                     {
                         return false;
                     }
-                    using (Process process = Process.Start(new ProcessStartInfo("schtasks", "/delete /tn \"" + row["Name"] + "\" /f") { CreateNoWindow = true, UseShellExecute = false }))
+                    string task = "/tn \"" + row["Name"] + "\"";
+                    if (Schtasks("/query " + task) != 0)
                     {
-                        process.WaitForExit();
-                        return process.ExitCode == 0;
+                        return false;
                     }
+                    if (Schtasks("/delete " + task + " /f") != 0)
+                    {
+                        throw new InvalidOperationException("schtasks could not delete " + task);
+                    }
+                    return true;
                 });
             }
             foreach (DataRow row in dt_cleaning_threats.Rows)
@@ -114,6 +119,15 @@ namespace drasara.classes
                 dt.Columns.Add(column);
             }
             return dt;
+        }
+
+        private static int Schtasks(string arguments)
+        {
+            using (Process process = Process.Start(new ProcessStartInfo("schtasks", arguments) { CreateNoWindow = true, UseShellExecute = false }))
+            {
+                process.WaitForExit();
+                return process.ExitCode;
+            }
         }
 
         private static bool RemoveFile(string path)
