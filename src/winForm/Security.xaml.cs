@@ -160,8 +160,8 @@ namespace drasara.winForm
                         {
                             
                             Dictionary<string, string> pairs = new Dictionary<string, string>();
-                            string pwd = EncryptStrings.Encrypt(pwdtxt.Password.ToString(), "ENCRYPTION_KEY_PLACEHOLDER");
-                            string cnfpwd = EncryptStrings.Encrypt(pwdcontxt.Password.ToString(), "ENCRYPTION_KEY_PLACEHOLDER");
+                            string pwd = EncryptStrings.HashPassword(pwdtxt.Password.ToString());
+                            string cnfpwd = EncryptStrings.HashPassword(pwdcontxt.Password.ToString());
                             pairs.Add("password", pwd.ToString());
                             pairs.Add("cnf_password", cnfpwd.ToString());
                             string q = "";
@@ -188,8 +188,14 @@ namespace drasara.winForm
                     {
                         string pwd = EncryptStrings.Encrypt(pwdtxt.Password.ToString(), "ENCRYPTION_KEY_PLACEHOLDER");
                         DataTable fulldetailss = new DataTable();
+                        // A password stored encrypted, before passwords were hashed, is still found
+                        // by its encryption, and is stored hashed from then on.
                         fulldetailss = SQL_opt.operation_Select("select * from user_details where password='" + pwd.Replace("'", "''") + "'");
                         if (fulldetailss.Rows.Count > 0)
+                        {
+                            SQL_data.ExecuteNonQuery("update User_details set password=@p0,cnf_password=@p0", EncryptStrings.HashPassword(pwdtxt.Password.ToString()));
+                        }
+                        if (fulldetailss.Rows.Count > 0 || EncryptStrings.VerifyPassword(pwdtxt.Password.ToString(), Dt_settselect.Rows[0]["password"].ToString()))
                         {
                             matchPass();
                         }
@@ -210,8 +216,8 @@ namespace drasara.winForm
                         {
                             
                             Dictionary<string, string> pairs = new Dictionary<string, string>();
-                            string pwd = EncryptStrings.Encrypt(pwdtxt.Password.ToString(), "ENCRYPTION_KEY_PLACEHOLDER");
-                            string cnfpwd = EncryptStrings.Encrypt(pwdcontxt.Password.ToString(), "ENCRYPTION_KEY_PLACEHOLDER");
+                            string pwd = EncryptStrings.HashPassword(pwdtxt.Password.ToString());
+                            string cnfpwd = EncryptStrings.HashPassword(pwdcontxt.Password.ToString());
                            
                             pairs.Add("password", pwd.ToString());
                             pairs.Add("cnf_password", cnfpwd.ToString());

@@ -53,22 +53,26 @@ namespace drasara.Tests
         }
 
         [Fact]
-        public void PasswordIsFoundByItsEncryption()
+        public void PasswordIsStoredAsASaltedHash()
         {
             SQLiteOperations SQL_opt = new SQLiteOperations();
             // Security.credentialInfo's create, look-up and change SQL.
-            string pwd = EncryptStrings.Encrypt("secret", Key);
-            string q = ";Insert into user_details(password,cnf_password) values('" + pwd.Replace("'", "''") + "','" + pwd.Replace("'", "''") + "')";
+            string pwd = EncryptStrings.HashPassword("secret");
+            string q = ";Insert into user_details(password,cnf_password) values('" + pwd.Replace("'", "''") + "','" + EncryptStrings.HashPassword("secret").Replace("'", "''") + "')";
             q = "delete from user_details;VACUUM;" + ";" + q;
             Assert.True(db.ExecuteNonQuery(q) >= 0);
-            Assert.Single(SQL_opt.operation_Select("select * from user_details").Rows);
-            Assert.Single(SQL_opt.operation_Select("select * from user_details where password='" + EncryptStrings.Encrypt("secret", Key).Replace("'", "''") + "'").Rows);
-            Assert.Empty(SQL_opt.operation_Select("select * from user_details where password='" + EncryptStrings.Encrypt("wrong", Key).Replace("'", "''") + "'").Rows);
+            DataTable rows = SQL_opt.operation_Select("select * from user_details");
+            Assert.Single(rows.Rows);
+            string stored = rows.Rows[0]["password"].ToString();
+            Assert.True(EncryptStrings.VerifyPassword("secret", stored));
+            Assert.False(EncryptStrings.VerifyPassword("wrong", stored));
+            // Not the reversible encryption, which the look-up still tries for older rows.
+            Assert.Empty(SQL_opt.operation_Select("select * from user_details where password='" + EncryptStrings.Encrypt("secret", Key).Replace("'", "''") + "'").Rows);
+            Assert.NotEqual(EncryptStrings.HashPassword("secret"), stored);
 
-            string changed = EncryptStrings.Encrypt("changed", Key);
+            string changed = EncryptStrings.HashPassword("changed");
             db.ExecuteNonQuery("update User_details set password='" + changed + "',cnf_password='" + changed + "'");
-            Assert.Single(SQL_opt.operation_Select("select * from user_details where password='" + changed + "'").Rows);
-            Assert.Equal("changed", EncryptStrings.Decrypt(changed, Key));
+            Assert.True(EncryptStrings.VerifyPassword("changed", SQL_opt.operation_Select("select * from user_details").Rows[0]["password"].ToString()));
         }
 
         [Fact]
