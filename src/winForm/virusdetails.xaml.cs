@@ -385,13 +385,14 @@ namespace drasara.winForm
                 DataView myDataView;
                 try
                 {
-                    dt2 = SQL_data.GetDataTable("SELECT id,Name,Root as Path,Key,createdon,errortype FROM Error_Details where key!='Registry' order by errortype asc");
+                    dt2 = SQL_data.GetDataTable("SELECT id,Name,Root as Path,Key,createdon,errortype FROM Error_Details where key!='Registry' and key!='Virus' order by errortype asc");
                     if (dt2.Rows.Count > 0)
                     {
                         foreach (DataRow dr1 in dt2.Rows)
                         {
                             dr = dr1;
-                            // Non-registry rows get an empty Type and an empty extract.
+                            // Rows other than registry and archive-entry (Virus) rows get an empty
+                            // Type and an empty extract.
                             dt.Rows.Add(new object[] { dr["id"], dr["Name"], dr["Path"], "", dr["Key"], dr["createdon"], "", dr["errortype"] });
                         }
                     }
@@ -399,7 +400,7 @@ namespace drasara.winForm
                 catch { }
                 try
                 {
-                    dt3 = SQL_data.GetDataTable("SELECT id, Name,root as Type,key,value as Path,createdon,extract,errortype FROM Error_Details where extract!='Malware'");
+                    dt3 = SQL_data.GetDataTable("SELECT id, Name,root as Type,key,value as Path,createdon,extract,errortype FROM Error_Details where key='Virus'");
                     if (dt3.Rows.Count > 0)
                     {
                         foreach (DataRow dr1 in dt3.Rows)
@@ -432,22 +433,22 @@ namespace drasara.winForm
             }
             catch (Exception er)
             {
-
+                msgboxnotice.ShowBox(Properties.Resources.Error, Properties.Resources.SomeerroroccuredPleasetryagain);
             }
             GC.Collect();
             MemoryManagement.FlushMemory();
         }
         /// <summary>
         /// The whole body is marshalled to the UI thread, so the calling thread only blocks until
-        /// it ends. An exception stops the remaining selected items.
+        /// it ends. An item that fails is reported, and the rest go on.
         /// </summary>
         public void removetthreats()
         {
             Dispatcher.Invoke(new Action(() =>
             {
-                try
+                for (Int32 i = 0; i < list_Registry.SelectedItems.Count; i++)
                 {
-                    for (Int32 i = 0; i < list_Registry.SelectedItems.Count; i++)
+                    try
                     {
                         DataRowView row = (DataRowView)list_Registry.SelectedItems[i];
                         String extract = row["extract"].ToString();
@@ -466,9 +467,11 @@ namespace drasara.winForm
                         {
                             if (extract == ".zip")
                             {
-                                ZipFile zip = new ZipFile(name);
-                                zip.RemoveEntry(nameq);
-                                zip.Save();
+                                using (ZipFile zip = new ZipFile(name))
+                                {
+                                    zip.RemoveEntry(nameq);
+                                    zip.Save();
+                                }
                             }
                             else if (extract == ".rar")
                             {
@@ -510,10 +513,10 @@ namespace drasara.winForm
                             }
                         }
                     }
-                }
-                catch (Exception e)
-                {
-
+                    catch (Exception e)
+                    {
+                        msgboxnotice.ShowBox(Properties.Resources.Error, Properties.Resources.SomeerroroccuredPleasetryagain);
+                    }
                 }
             }));
         }
@@ -861,9 +864,12 @@ namespace drasara.winForm
                         RegistryKey keytt;
                         keytt = Registry.LocalMachine.OpenSubKey(@"Software\Garrozo\Advanced Antimalware Pro", true);
                         // Records the paid fix count and time under the same key the demo path
-                        // uses.
-                        keytt.SetValue("fixeditems", removevirus.ToString());
-                        keytt.SetValue("fixeditemsdate", DateTime.Now.ToString());
+                        // uses, when that key exists.
+                        if (keytt != null)
+                        {
+                            keytt.SetValue("fixeditems", removevirus.ToString());
+                            keytt.SetValue("fixeditemsdate", DateTime.Now.ToString());
+                        }
                         Thread th = new Thread(new ThreadStart(classes.cleaning.CleanallFunction));
                         th.Start();
                         Thread th2 = new Thread(new ThreadStart(test));

@@ -20,24 +20,27 @@ namespace drasara.Tests
             db.ExecuteNonQuery("insert into Error_Details(Name,Root,key,value,extract,createdon,errortype) values('infected',@p0,'Folder','infected','0',@p1,'Adware')",
                 infected, scanning.Now());
 
-            // Queued as the threat list queues its rows: by key, from bindlistview's table.
+            // Queued as Fix All queues the threat list's rows, which bindlistview reads with these
+            // two queries, each row once.
             cleaning.load_cleaning();
-            foreach (DataRow dr in db.GetDataTable("SELECT id,reg_id,Name,Root as Path,key,value as Type,extract,data,createdon,errortype FROM Error_Details").Rows)
+            DataTable items = db.GetDataTable("SELECT id,Name,Root as Path,Key,createdon,errortype FROM Error_Details where key!='Registry' and key!='Virus' order by errortype asc");
+            DataTable entries = db.GetDataTable("SELECT id, Name,root as Type,key,value as Path,createdon,extract,errortype FROM Error_Details where key='Virus'");
+            Assert.Equal(Count("select count(*) from Error_Details"), items.Rows.Count + entries.Rows.Count);
+            foreach (DataRow dr in items.Rows)
             {
                 if (dr["key"].ToString() == "Folder")
                 {
                     cleaning.dt_cleaning_folders.Rows.Add(new object[] { dr["Name"].ToString(), dr["Path"].ToString(), "", dr["id"].ToString() });
                 }
-                else if (dr["key"].ToString() == "File")
-                {
-                    cleaning.dt_cleaning_files.Rows.Add(new object[] { dr["Name"].ToString(), dr["Path"].ToString(), dr["id"].ToString() });
-                    // The list shows a file hit a second time, as a 'Virus' row with extract '0'.
-                    cleaning.dt_cleaning_threats.Rows.Add(new object[] { dr["Name"].ToString(), dr["Path"].ToString(), "", dr["id"].ToString(), "0", "Virus" });
-                }
                 else
                 {
-                    cleaning.dt_cleaning_threats.Rows.Add(new object[] { dr["Name"].ToString(), dr["Path"].ToString(), dr["Type"].ToString(), dr["id"].ToString(), dr["extract"].ToString(), dr["key"].ToString() });
+                    cleaning.dt_cleaning_files.Rows.Add(new object[] { dr["Name"].ToString(), dr["Path"].ToString(), dr["id"].ToString() });
                 }
+            }
+            foreach (DataRow dr in entries.Rows)
+            {
+                // The list shows Path as Name and Type as Path, under the key Virus.
+                cleaning.dt_cleaning_threats.Rows.Add(new object[] { dr["Path"].ToString(), dr["Type"].ToString(), "", dr["id"].ToString(), dr["extract"].ToString(), "Virus" });
             }
             cleaning.CleanallFunction();
 
