@@ -104,15 +104,14 @@ namespace drasara.controls
                 else if (fromdate.Text != string.Empty && todate.Text != string.Empty)
                 {
                     // Convert.ToDateTime parses with the current culture. Text it cannot parse
-                    // throws, the catch below swallows it, and the list keeps its previous
-                    // contents.
+                    // throws, and the catch below reports it.
                     FROM_DATE = Convert.ToDateTime(fromdate.Text).ToString("yyyy-MM-dd");
                     END_DATE = Convert.ToDateTime(todate.Text).ToString("yyyy-MM-dd");
 
                 }
                 // The hidden ddLogtype box holds the active tab's name as set by the tab handlers.
-                // For any value not matched here no query runs and dataquery keeps its earlier
-                // table.
+                // For any value not matched here no query runs and the export is hidden, so the
+                // earlier table of another log type is not exported.
                 if (ddLogtype.Text.ToString() == Properties.Resources.ScanLogs)
                 {
                     // BETWEEN is inclusive at both ends, and zero-padded yyyy-MM-dd strings sort
@@ -179,12 +178,17 @@ namespace drasara.controls
                         btn_borderexport.Visibility = Visibility.Hidden;
                     }
                 }
+                else
+                {
+                    btn_borderexport.Visibility = Visibility.Hidden;
+                }
                 // This inner grid is shown after every search, but the export border above is
                 // visible only when the query returned rows.
                 btn_exportxc.Visibility = Visibility.Visible;
             }
             catch
             {
+                msgboxnotice.ShowBox(Properties.Resources.Error, Properties.Resources.SomeerroroccuredPleasetryagain);
             }
         }
         /// <summary>
@@ -209,7 +213,15 @@ namespace drasara.controls
             if (saveFileDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
                 string fileName = saveFileDialog.FileName;
-                WriteDataToFile(dataquery, fileName);
+                try
+                {
+                    WriteDataToFile(dataquery, fileName);
+                }
+                catch
+                {
+                    msgboxnotice.ShowBox(Properties.Resources.Error, Properties.Resources.SomeerroroccuredPleasetryagain);
+                    return;
+                }
                 MainWindow mw = System.Windows.Application.Current.MainWindow as MainWindow;
                 popupmsg ins = new popupmsg(Properties.Resources.Successful, "", Properties.Resources.Reporthasbeenexport, "", "", Properties.Resources.ok);
                 ins.Owner = mw;
@@ -218,34 +230,41 @@ namespace drasara.controls
         }
         /// <summary>
         /// Writes a header line of column names, then one line per row, with tab-separated values
-        /// and no trailing tab. An existing file is overwritten. The table must have at least one
-        /// column, because the last column is indexed directly.
+        /// and no trailing tab. An existing file is overwritten, and closed even when a write
+        /// fails. The table must have at least one column, because the last column is indexed
+        /// directly.
         /// </summary>
         public static void WriteDataToFile(DataTable submittedDataTable, string submittedFilePath)
         {
             int index = 0;
             StreamWriter textWriter = null;
             textWriter = new StreamWriter(submittedFilePath, false);
-            // The loop stops one short, leaving index on the last column so it can be written
-            // without a trailing tab.
-            for (index = 0; index < submittedDataTable.Columns.Count - 1; index++)
+            try
             {
-                textWriter.Write(submittedDataTable.Columns[index].ColumnName + "\t");
-            }
-            textWriter.Write(submittedDataTable.Columns[index].ColumnName);
-            textWriter.WriteLine();
-            foreach (DataRow objArray in submittedDataTable.Rows)
-            {
-                object[] myObjectArray = objArray.ItemArray;
-                for (index = 0; index < myObjectArray.Length - 1; index++)
+                // The loop stops one short, leaving index on the last column so it can be written
+                // without a trailing tab.
+                for (index = 0; index < submittedDataTable.Columns.Count - 1; index++)
                 {
-                    // DBNull values print as empty strings.
-                    textWriter.Write(myObjectArray[index].ToString() + "\t");
+                    textWriter.Write(submittedDataTable.Columns[index].ColumnName + "\t");
                 }
-                textWriter.Write(myObjectArray[index].ToString());
+                textWriter.Write(submittedDataTable.Columns[index].ColumnName);
                 textWriter.WriteLine();
+                foreach (DataRow objArray in submittedDataTable.Rows)
+                {
+                    object[] myObjectArray = objArray.ItemArray;
+                    for (index = 0; index < myObjectArray.Length - 1; index++)
+                    {
+                        // DBNull values print as empty strings.
+                        textWriter.Write(myObjectArray[index].ToString() + "\t");
+                    }
+                    textWriter.Write(myObjectArray[index].ToString());
+                    textWriter.WriteLine();
+                }
             }
-            textWriter.Close();
+            finally
+            {
+                textWriter.Close();
+            }
         }
         private void sclog_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
