@@ -178,6 +178,14 @@ namespace drasara.controls
         /// <param name="e">client_DownloadFileCompletedEventArgs</param>
         private void client_DownloadFileCompleted(object sender, System.ComponentModel.AsyncCompletedEventArgs e)
         {
+            // A failed or cancelled download is reported; its version is not stored and its file
+            // not started.
+            if (e.Error != null || e.Cancelled)
+            {
+                msgboxnotice.ShowBox(drasara.Properties.Resources.Error, drasara.Properties.Resources.InternetconnectionError);
+                this.Close();
+                return;
+            }
             if (this.checkval == "1")
             {
                 try
@@ -189,6 +197,7 @@ namespace drasara.controls
                 }
                 catch
                 {
+                    msgboxnotice.ShowBox(drasara.Properties.Resources.Error, drasara.Properties.Resources.SomeerroroccuredPleasetryagain);
                 }
                 string resptxt = msgboxnotice.ShowBox("", drasara.Properties.Resources.DownloadCompleted);
 

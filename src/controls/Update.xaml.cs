@@ -106,7 +106,7 @@ namespace drasara.controls
                     txtsoftversion.Text = Convert.ToString(soft_Version);
                     txtsigndate.Text = sign_update_date;
                     DateTime Currentdatetime = DateTime.Now;
-                    DateTime Signature_update_time = DateTime.Parse(sign_update_date.ToString());
+                    DateTime.TryParse(sign_update_date.ToString(), out DateTime Signature_update_time);
                     string Signature_upd_time = Currentdatetime.Date.Subtract(Signature_update_time.Date).Days.ToString();
                     txtcont.Text = Properties.Resources.uptodate;
                     txtcont.Foreground = System.Windows.Media.Brushes.Green;
@@ -220,7 +220,7 @@ namespace drasara.controls
                 }
                 else
                 {
-                    popupmsg popup3 = new popupmsg(Properties.Resources.Nonewupdateavailable, "", Properties.Resources.Youareusingthelatestversionoftheproduct, "", "", Properties.Resources.ok);
+                    popupmsg popup3 = new popupmsg(Properties.Resources.Alert, "", Properties.Resources.InternetconnectionError, "", "", Properties.Resources.ok);
                     popup3.Owner = main;
                     popup3.ShowDialog();
                 }
@@ -234,7 +234,7 @@ namespace drasara.controls
             }
             catch
             {
-
+                msgboxnotice.ShowBox(Properties.Resources.Error, Properties.Resources.SomeerroroccuredPleasetryagain);
             }
             MemoryManagement.FlushMemory();
         }
