@@ -181,9 +181,11 @@ namespace drasara
                             Microsoft.Win32.RegistryKey key1 = Microsoft.Win32.Registry.ClassesRoot.CreateSubKey(registrypath);
                             key1.SetValue("", "Scan with Advanced Antimalware Pro");
                             key1.SetValue("Icon", Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86) + "\\Advanced Antimalware Pro\\favicon.ico");
+                            key1.Close();
 
                             Microsoft.Win32.RegistryKey key2x64 = Microsoft.Win32.Registry.ClassesRoot.CreateSubKey(registrypathx64);
                             key2x64.SetValue("", Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86) + "\\Advanced Antimalware Pro\\drasara.exe \"%1\"");
+                            key2x64.Close();
 
                         }
                         else if (System.IO.Directory.Exists(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles)))
@@ -191,12 +193,18 @@ namespace drasara
                             Microsoft.Win32.RegistryKey key1 = Microsoft.Win32.Registry.ClassesRoot.CreateSubKey(registrypath);
                             key1.SetValue("", "Scan with Advanced Antimalware Pro");
                             key1.SetValue("Icon", Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles) + "\\Advanced Antimalware Pro\\favicon.ico");
+                            key1.Close();
 
                             Microsoft.Win32.RegistryKey key2 = Microsoft.Win32.Registry.ClassesRoot.CreateSubKey(registrypathx64);
                             key2.SetValue("", Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles) + "\\Advanced Antimalware Pro\\drasara.exe \"%1\"");
+                            key2.Close();
 
                         }
 
+                    }
+                    else
+                    {
+                        rk.Close();
                     }
                     Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("Software\\Garrozo\\Advanced Antimalware Pro", true);
                     if (key != null)
@@ -217,6 +225,7 @@ namespace drasara
                         {
                             key.SetValue("demoscan", "0");
                         }
+                        key.Close();
 
                     }
 

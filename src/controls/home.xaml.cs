@@ -190,6 +190,7 @@ namespace drasara.controls
             {
                 FixedItems = rk.GetValue("fixeditems");
                 FixedItemsDate = rk.GetValue("fixeditemsdate");
+                rk.Close();
             }
 
             // Each refresh replaces the DataContext with a new MainModel.
