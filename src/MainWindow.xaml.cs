@@ -77,7 +77,7 @@ namespace drasara
                 ShowSecurity(screen, "chgpass");
                 name = "home";
             }
-            else if (home.passwdpotection == "True" && name != "home")
+            else if (home.passwordprotection == "True" && name != "home")
             {
                 // Asks for the password, or has one created, then loads the screen.
                 ShowSecurity(screen, "");

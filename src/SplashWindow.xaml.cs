@@ -17,7 +17,7 @@ namespace drasara
     public partial class SplashWindow : Window
     {
         private Thread loadingThread;
-        private Thread th_new;
+        private Thread loadvirus;
         /// <summary>
         /// The product's key under HKLM, which holds the demo scan and fixed-items values.
         /// </summary>
@@ -49,12 +49,12 @@ namespace drasara
 
             loadingThread = new Thread(new ThreadStart(loopingprogress));
             loadingThread.Start();
-            Thread getsystemi = new Thread(new ThreadStart(getsysteminfo));
-            getsystemi.Start();
-            Thread th_itemplate = new Thread(new ThreadStart(classes.scanning.LoadDataBase));
-            th_itemplate.Start();
-            th_new = new Thread(new ThreadStart(Scan.getallvirus));
-            th_new.Start();
+            Thread systeminfo = new Thread(new ThreadStart(getsysteminfo));
+            systeminfo.Start();
+            Thread loaddatabase = new Thread(new ThreadStart(classes.scanning.LoadDataBase));
+            loaddatabase.Start();
+            loadvirus = new Thread(new ThreadStart(Scan.getallvirus));
+            loadvirus.Start();
             try
             {
                 Scan.system_info = Environment.MachineName.ToString() + " [" + Environment.UserName.ToString() + "]";
@@ -166,11 +166,11 @@ namespace drasara
             {
                 this.Dispatcher.Invoke(new Action(() =>
                 {
-                    string registrypathx64 = "Folder\\shell\\Advanced Antimalware Pro\\command";
+                    string commandpath = "Folder\\shell\\Advanced Antimalware Pro\\command";
                     string registrypath = "Folder\\shell\\Advanced Antimalware Pro";
                     if (OSInfo.getOSInfo_xp())
                     {
-                        registrypathx64 = "Directory\\shell\\Advanced Antimalware Pro\\command";
+                        commandpath = "Directory\\shell\\Advanced Antimalware Pro\\command";
                         registrypath = "Directory\\shell\\Advanced Antimalware Pro";
                     }
                     Microsoft.Win32.RegistryKey rk = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey("Folder\\shell\\Advanced Antimalware Pro");
@@ -183,9 +183,9 @@ namespace drasara
                             key1.SetValue("Icon", Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86) + "\\Advanced Antimalware Pro\\favicon.ico");
                             key1.Close();
 
-                            Microsoft.Win32.RegistryKey key2x64 = Microsoft.Win32.Registry.ClassesRoot.CreateSubKey(registrypathx64);
-                            key2x64.SetValue("", Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86) + "\\Advanced Antimalware Pro\\drasara.exe \"%1\"");
-                            key2x64.Close();
+                            Microsoft.Win32.RegistryKey key2 = Microsoft.Win32.Registry.ClassesRoot.CreateSubKey(commandpath);
+                            key2.SetValue("", Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86) + "\\Advanced Antimalware Pro\\drasara.exe \"%1\"");
+                            key2.Close();
 
                         }
                         else if (System.IO.Directory.Exists(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles)))
@@ -195,7 +195,7 @@ namespace drasara
                             key1.SetValue("Icon", Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles) + "\\Advanced Antimalware Pro\\favicon.ico");
                             key1.Close();
 
-                            Microsoft.Win32.RegistryKey key2 = Microsoft.Win32.Registry.ClassesRoot.CreateSubKey(registrypathx64);
+                            Microsoft.Win32.RegistryKey key2 = Microsoft.Win32.Registry.ClassesRoot.CreateSubKey(commandpath);
                             key2.SetValue("", Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles) + "\\Advanced Antimalware Pro\\drasara.exe \"%1\"");
                             key2.Close();
 

@@ -103,8 +103,8 @@ namespace drasara.Properties
         internal static string passwordstring3 => Text();
         internal static string passwordstring4 => Text();
         internal static string poor => Text();
-        internal static string ststus_afterfix => Text();
-        internal static string ststus_afterscan => Text();
+        internal static string status_afterfix => Text();
+        internal static string status_afterscan => Text();
         internal static string uptodate => Text();
         internal static string virusdetail1 => Text();
     }

@@ -123,7 +123,7 @@ namespace drasara.controls
                             {
                                 txtrunmode.Text = Properties.Resources.Automatic;
                                 brdsetting.Visibility = Visibility.Hidden;
-                                runsiletnexe();
+                                runsilentexe();
                             }
                         }
                     }
@@ -239,7 +239,7 @@ namespace drasara.controls
             MemoryManagement.FlushMemory();
         }
 
-        private void runsiletnexe()
+        private void runsilentexe()
         {
             try
             {

@@ -20,9 +20,9 @@ namespace drasara.controls
         SQLiteHelper.SQLiteDatabase SQL_data = new SQLiteHelper.SQLiteDatabase();
         String protection = "";
         /// <summary>
-        /// Static so that other code can read the password setting after mn_window_details has run.
+        /// Static so that other code can read the password setting after loadsettings has run.
         /// </summary>
-        public static String passwdpotection = "";
+        public static String passwordprotection = "";
         BitmapImage src = new BitmapImage();
         BitmapImage src1 = new BitmapImage();
         BitmapImage srcnew = new BitmapImage();
@@ -40,13 +40,13 @@ namespace drasara.controls
             txttitle.Foreground = System.Windows.Media.Brushes.Black;
             txtstatusmain.Text = drasara.Properties.Resources.medium;
             txtstatusmain.Foreground = System.Windows.Media.Brushes.Orange;
-            txttitle.Text = drasara.Properties.Resources.ststus_afterscan;
+            txttitle.Text = drasara.Properties.Resources.status_afterscan;
             // These fair/yellow defaults are what the header shows when getscanstatus finds no
             // scan log.
             srcnew = new BitmapImage(new Uri("/DarkBlue/yellow-bg.png", UriKind.Relative));
             srcnew_meter = new BitmapImage(new Uri("/DarkBlue/fair-meter.png", UriKind.Relative));
-            opratingsysinfo();
-            mn_window_details();
+            operatingsysinfo();
+            loadsettings();
             // Only the first argument counts. A value holding one of these switches is treated as
             // a launch flag, not a folder, so folderscan ends up empty and the normal dashboard is
             // shown.
@@ -64,7 +64,7 @@ namespace drasara.controls
             }            
         }
 
-        public void opratingsysinfo()
+        public void operatingsysinfo()
         {
             dynamic s1;
             try
@@ -111,7 +111,7 @@ namespace drasara.controls
             }
         }
 
-        private void mn_window_details()
+        private void loadsettings()
         {
             // If a key appears in more than one row, the last one wins. Real_Scan must be exactly
             // "True" to show as on; anything else, including "true", shows as off.
@@ -119,7 +119,7 @@ namespace drasara.controls
             {
                 if (Scan.tbl_settings.Rows[i]["setting_key"].ToString() == "Password_Protect")
                 {
-                    passwdpotection = Scan.tbl_settings.Rows[i]["setting_value"].ToString();
+                    passwordprotection = Scan.tbl_settings.Rows[i]["setting_value"].ToString();
                 }
                 if (Scan.tbl_settings.Rows[i]["setting_key"].ToString() == "Real_Scan")
                 {
@@ -281,7 +281,7 @@ namespace drasara.controls
                                 txttitle.Foreground = System.Windows.Media.Brushes.Black;
                                 txtstatusmain.Text = drasara.Properties.Resources.medium;
                                 txtstatusmain.Foreground = System.Windows.Media.Brushes.Orange;
-                                txttitle.Text = drasara.Properties.Resources.ststus_afterscan;
+                                txttitle.Text = drasara.Properties.Resources.status_afterscan;
                                 srcnew = new BitmapImage(new Uri("/DarkBlue/yellow-bg.png", UriKind.Relative));
                                 srcnew_meter = new BitmapImage(new Uri("/DarkBlue/fair-meter.png", UriKind.Relative));
                             }
@@ -304,7 +304,7 @@ namespace drasara.controls
                                     txttitle.Foreground = System.Windows.Media.Brushes.Black;
                                     txtstatusmain.Text = drasara.Properties.Resources.medium;
                                     txtstatusmain.Foreground = System.Windows.Media.Brushes.Orange;
-                                    txttitle.Text = drasara.Properties.Resources.ststus_afterscan;
+                                    txttitle.Text = drasara.Properties.Resources.status_afterscan;
                                     srcnew = new BitmapImage(new Uri("/DarkBlue/yellow-bg.png", UriKind.Relative));
                                     srcnew_meter = new BitmapImage(new Uri("/DarkBlue/fair-meter.png", UriKind.Relative));
                                     txtthreats.Foreground = System.Windows.Media.Brushes.Green;
@@ -316,7 +316,7 @@ namespace drasara.controls
                                 txttitle.Foreground = System.Windows.Media.Brushes.White;
                                 txtstatusmain.Text = drasara.Properties.Resources.good;
                                 txtstatusmain.Foreground = System.Windows.Media.Brushes.Green;
-                                txttitle.Text = drasara.Properties.Resources.ststus_afterfix;
+                                txttitle.Text = drasara.Properties.Resources.status_afterfix;
                                 srcnew = new BitmapImage(new Uri("/DarkBlue/green-bg.png", UriKind.Relative));
                                 srcnew_meter = new BitmapImage(new Uri("/DarkBlue/good-meter.png", UriKind.Relative));
                                 txtthreats.Foreground = System.Windows.Media.Brushes.Green;
@@ -363,7 +363,7 @@ namespace drasara.controls
             {
                 errordetails.Visibility = System.Windows.Visibility.Hidden;
             }
-            mn_window_details();
+            loadsettings();
             getscanstatus();
             }catch
             { }

@@ -21,16 +21,14 @@ namespace drasara.winForm
         drasara.Implementation.Allsettings als = new Allsettings();
         SQLiteOperations SQL_opt = new SQLiteOperations();
         SQLiteDatabase SQL_data = new SQLiteDatabase();
-        DataTable Dt_settselect = new DataTable();
-        DataTable Dt_settingtable = new DataTable();
-        string passwdpotection = "";
+        DataTable userdetails = new DataTable();
         #region --------------------------- UI --> Main UI Linking -----------------
         public Security(UserControl s, string pass)
         {
             try
             {
                 this.InitializeComponent();
-                Dt_settselect = SQL_opt.operation_Select("select * from user_details");
+                userdetails = SQL_opt.operation_Select("select * from user_details");
                 txtBPwd.Focusable = true;
                 if (s != null && pass == "chgpass")
                 {
@@ -46,7 +44,7 @@ namespace drasara.winForm
 
                     custom = s;
                 }
-                else if (!(Dt_settselect.Rows.Count > 0))
+                else if (!(userdetails.Rows.Count > 0))
                 {
                     txtchpwd.Text = Properties.Resources.CreateYourPassword;
                     txtcontent.Text = Properties.Resources.passwordstring4;
@@ -69,7 +67,7 @@ namespace drasara.winForm
                     }
                     else
                     {
-                        if (Dt_settselect.Rows.Count > 0)
+                        if (userdetails.Rows.Count > 0)
                         {
                             txtchpwd.Text = Properties.Resources.Authorization;
                             txtcontent.Text = Properties.Resources.passwordstring2;
@@ -149,7 +147,7 @@ namespace drasara.winForm
                     str = msgboxnotice.ShowBox(Properties.Resources.Warning, Properties.Resources.PleaseEnter + Properties.Resources.Password);
                 }
                 else {
-                    if (!(Dt_settselect.Rows.Count > 0))
+                    if (!(userdetails.Rows.Count > 0))
                     {
                         if (pwdtxt.Password != pwdcontxt.Password)
                         {
@@ -184,18 +182,18 @@ namespace drasara.winForm
                         }
 
                     }
-                    else if (Dt_settselect.Rows.Count > 0 && txtBPwd.Text == Properties.Resources.EnterPassword)
+                    else if (userdetails.Rows.Count > 0 && txtBPwd.Text == Properties.Resources.EnterPassword)
                     {
                         string pwd = EncryptStrings.Encrypt(pwdtxt.Password.ToString(), "ENCRYPTION_KEY_PLACEHOLDER");
-                        DataTable fulldetailss = new DataTable();
+                        DataTable encryptedmatch = new DataTable();
                         // A password stored encrypted, before passwords were hashed, is still found
                         // by its encryption, and is stored hashed from then on.
-                        fulldetailss = SQL_opt.operation_Select("select * from user_details where password='" + pwd.Replace("'", "''") + "'");
-                        if (fulldetailss.Rows.Count > 0)
+                        encryptedmatch = SQL_opt.operation_Select("select * from user_details where password='" + pwd.Replace("'", "''") + "'");
+                        if (encryptedmatch.Rows.Count > 0)
                         {
                             SQL_data.ExecuteNonQuery("update User_details set password=@p0,cnf_password=@p0", EncryptStrings.HashPassword(pwdtxt.Password.ToString()));
                         }
-                        if (fulldetailss.Rows.Count > 0 || EncryptStrings.VerifyPassword(pwdtxt.Password.ToString(), Dt_settselect.Rows[0]["password"].ToString()))
+                        if (encryptedmatch.Rows.Count > 0 || EncryptStrings.VerifyPassword(pwdtxt.Password.ToString(), userdetails.Rows[0]["password"].ToString()))
                         {
                             matchPass();
                         }
@@ -205,7 +203,7 @@ namespace drasara.winForm
                             return;
                         }
                     }
-                    else if (Dt_settselect.Rows.Count > 0 && txtBPwd.Text == Properties.Resources.NewPassword)
+                    else if (userdetails.Rows.Count > 0 && txtBPwd.Text == Properties.Resources.NewPassword)
                     {
                         if (pwdtxt.Password != pwdcontxt.Password)
                         {

@@ -108,7 +108,7 @@ namespace drasara.winForm
         /// A true first argument hibernates, and false sleeps.
         /// </summary>
         [DllImport("PowrProf.dll", CharSet = CharSet.Auto, ExactSpelling = true)]
-        public static extern bool SetSuspendState(bool hiberate, bool forceCritical, bool disableWakeEvent);
+        public static extern bool SetSuspendState(bool hibernate, bool forceCritical, bool disableWakeEvent);
         #endregion
         /// <summary>
         /// Runs on a worker thread beside CleanallFunction. It shows the loader, waits for cleaning
@@ -442,7 +442,7 @@ namespace drasara.winForm
         /// The whole body is marshalled to the UI thread, so the calling thread only blocks until
         /// it ends. An item that fails is reported, and the rest go on.
         /// </summary>
-        public void removetthreats()
+        public void removethreats()
         {
             Dispatcher.Invoke(new Action(() =>
             {
@@ -523,9 +523,9 @@ namespace drasara.winForm
         private void btnremove_Click(object sender, RoutedEventArgs e)
         {
 
-            // The removal runs on a new thread, but removetthreats hands its work straight back to
+            // The removal runs on a new thread, but removethreats hands its work straight back to
             // the UI thread.
-            Thread th = new Thread(new ThreadStart(removetthreats));
+            Thread th = new Thread(new ThreadStart(removethreats));
             th.Start();
 
 
