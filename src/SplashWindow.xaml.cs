@@ -57,7 +57,7 @@ namespace drasara
             loadvirus.Start();
             try
             {
-                Scan.system_info = Environment.MachineName.ToString() + " [" + Environment.UserName.ToString() + "]";
+                Scan.system_info = Environment.MachineName + " [" + Environment.UserName + "]";
             }
             catch
             {
@@ -65,7 +65,7 @@ namespace drasara
             }
             try
             {
-                if (OSInfo.InternalCheckIsWow64() == true)
+                if (OSInfo.InternalCheckIsWow64())
                 {
                     Properties.Settings.Default.osbit = true;
                 }
@@ -96,7 +96,7 @@ namespace drasara
                         Othersettings.App_Sign_version = drasara.Implementation.Scan.tbl_software_settings.Rows[0]["Signature_version"].ToString();
                         Othersettings.App_Soft_version = drasara.Implementation.Scan.tbl_software_settings.Rows[0]["Soft_Version"].ToString();
                         Othersettings.tollfreno = drasara.Implementation.Scan.tbl_software_settings.Rows[0]["Toolfreeno"].ToString();
-                        Othersettings.versions = "Version " + Othersettings.App_Soft_version.ToString();
+                        Othersettings.versions = "Version " + Othersettings.App_Soft_version;
                         Othersettings.soft_set_id = drasara.Implementation.Scan.tbl_software_settings.Rows[0]["sign_web_id"].ToString();
                     }
                 }

@@ -143,7 +143,7 @@ namespace drasara.controls
                     soft_set_id = dt_setting.Rows[0]["sign_web_id"].ToString();
                 }
 
-                if (float.Parse(websvcexeversion.ToString(), System.Globalization.CultureInfo.InvariantCulture) > float.Parse(App_ver.ToString(), System.Globalization.CultureInfo.InvariantCulture))
+                if (float.Parse(websvcexeversion, System.Globalization.CultureInfo.InvariantCulture) > float.Parse(App_ver, System.Globalization.CultureInfo.InvariantCulture))
                 {
                     Exedownload();
                     checkval = "1";
@@ -161,14 +161,14 @@ namespace drasara.controls
         /// <param name="e">DownloadProgressChangedEventArgs</param>
         private void client_DownloadProgressChanged(object sender, System.Net.DownloadProgressChangedEventArgs e)
         {
-            double bytesIn = double.Parse(e.BytesReceived.ToString());
-            double totalBytes = double.Parse(e.TotalBytesToReceive.ToString());
+            double bytesIn = e.BytesReceived;
+            double totalBytes = e.TotalBytesToReceive;
             double percentage = bytesIn / totalBytes * 100;
             progressBar.Value = int.Parse(Math.Truncate(percentage).ToString());
             txtprog.Text = "Progress: " + System.Math.Truncate(percentage).ToString() + " %";
-            txtprogresssizeinkb.Text = System.Convert.ToDouble(bytesIn / 1000).ToString("0.##") + " KB";
-            txtprogresssizeinmb.Text = System.Convert.ToDouble(bytesIn / 1000 / 1024).ToString("0.##") + " MB";
-            txttotalsize.Text = "Total Size: " + System.Convert.ToDouble(totalBytes / 1000 / 1024).ToString("0.##") + " MB";
+            txtprogresssizeinkb.Text = (bytesIn / 1000).ToString("0.##") + " KB";
+            txtprogresssizeinmb.Text = (bytesIn / 1000 / 1024).ToString("0.##") + " MB";
+            txttotalsize.Text = "Total Size: " + (totalBytes / 1000 / 1024).ToString("0.##") + " MB";
         }
 
         /// <summary>
@@ -190,16 +190,13 @@ namespace drasara.controls
             {
                 try
                 {
-                    string _updateQuery = "";
-                    int _exec = 0;
-                    _updateQuery = "update Software_Settings set Soft_Update_Date='" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + ".123123',Soft_Version='" + websvcexeversion.Replace("'", "''") + "'";
-                    _exec = SQL_data.ExecuteNonQuery(_updateQuery);
+                    SQL_data.ExecuteNonQuery("update Software_Settings set Soft_Update_Date='" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + ".123123',Soft_Version='" + websvcexeversion.Replace("'", "''") + "'");
                 }
                 catch
                 {
                     msgboxnotice.ShowBox(drasara.Properties.Resources.Error, drasara.Properties.Resources.SomeerroroccuredPleasetryagain);
                 }
-                string resptxt = msgboxnotice.ShowBox("", drasara.Properties.Resources.DownloadCompleted);
+                msgboxnotice.ShowBox("", drasara.Properties.Resources.DownloadCompleted);
 
                 try
                 {

@@ -106,7 +106,7 @@ namespace drasara.controls
                     txtsoftversion.Text = Convert.ToString(soft_Version);
                     txtsigndate.Text = sign_update_date;
                     DateTime Currentdatetime = DateTime.Now;
-                    DateTime.TryParse(sign_update_date.ToString(), out DateTime Signature_update_time);
+                    DateTime.TryParse(sign_update_date, out DateTime Signature_update_time);
                     string Signature_upd_time = Currentdatetime.Date.Subtract(Signature_update_time.Date).Days.ToString();
                     txtcont.Text = Properties.Resources.uptodate;
                     txtcont.Foreground = System.Windows.Media.Brushes.Green;
@@ -206,7 +206,7 @@ namespace drasara.controls
                     {
                         soft_Version = 0;
                     }
-                    if (Convert.ToDouble(Ws_soft_version) > Convert.ToDouble(soft_Version))
+                    if (Ws_soft_version > soft_Version)
                     {
                         Download Setup = new Download();
                         Setup.ShowDialog();

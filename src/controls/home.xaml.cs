@@ -52,7 +52,7 @@ namespace drasara.controls
             // shown.
             if (strArray != null)
             {
-                MainWindow.folderscan = strArray[0].ToString();
+                MainWindow.folderscan = strArray[0];
                 if (MainWindow.folderscan.Contains("/Passive") || MainWindow.folderscan.Contains("/NORESTART") || MainWindow.folderscan.Contains("/legacylogin") || MainWindow.folderscan.Contains("-schtsk"))
                 {
                     MainWindow.folderscan = string.Empty;
@@ -66,7 +66,7 @@ namespace drasara.controls
 
         public void operatingsysinfo()
         {
-            dynamic s1;
+            object s1;
             try
             {
                 // A missing key or value throws inside the block. The outer catch then leaves the
@@ -94,7 +94,7 @@ namespace drasara.controls
             try
             {
                 // This reports the bitness of Windows, not of this process.
-                if (Environment.Is64BitOperatingSystem == true)
+                if (Environment.Is64BitOperatingSystem)
                 {
                     txtopratingsysbit.Text = "64 Bit Operating System";
                 }
@@ -102,7 +102,7 @@ namespace drasara.controls
                 {
                     txtopratingsysbit.Text = "32 Bit Operating System";
                 }
-                txtusername.Text = Environment.UserName.ToString();
+                txtusername.Text = Environment.UserName;
                 // Environment.Version is the CLR version, not the Windows version.
                 txtversioninfo.Text = Environment.Version.ToString();
             }
@@ -132,7 +132,7 @@ namespace drasara.controls
                     {
                         protection = drasara.Properties.Resources.off;
                     }
-                    txtprotection.Text = protection.ToString();
+                    txtprotection.Text = protection;
                 }
             }
             txtDbdate.Text = drasara.Properties.Resources.uptodate;           
@@ -183,9 +183,9 @@ namespace drasara.controls
         }
         public void getscanstatus()
         {
-            dynamic FixedItems = "0";
-            dynamic FixedItemsDate = drasara.Properties.Resources.neverdone;
-            RegistryKey rk = Registry.LocalMachine.OpenSubKey("Software\\Garrozo\\Advanced Antimalware Pro", true);
+            object FixedItems = "0";
+            object FixedItemsDate = drasara.Properties.Resources.neverdone;
+            RegistryKey rk = Registry.LocalMachine.OpenSubKey(SplashWindow.ProductKey, true);
             if (rk != null)
             {
                 FixedItems = rk.GetValue("fixeditems");

@@ -69,8 +69,8 @@ namespace drasara.controls
                         // XAML.
                         if (periods.Text == Properties.Resources.Today)
                         {
-                            FROM_DATE = DateTime.Now.AddDays(0).ToString("yyyy-MM-dd");
-                            END_DATE = DateTime.Now.AddDays(0).ToString("yyyy-MM-dd");
+                            FROM_DATE = DateTime.Now.ToString("yyyy-MM-dd");
+                            END_DATE = DateTime.Now.ToString("yyyy-MM-dd");
                         }
                         else if (periods.Text == Properties.Resources.Yesterday)
                         {
@@ -82,7 +82,7 @@ namespace drasara.controls
                             // Week covers eight calendar days inclusive: on the 10th it runs from
                             // the 3rd through the 10th.
                             FROM_DATE = DateTime.Now.AddDays(-7).ToString("yyyy-MM-dd");
-                            END_DATE = DateTime.Now.AddDays(0).ToString("yyyy-MM-dd");
+                            END_DATE = DateTime.Now.ToString("yyyy-MM-dd");
                         }
                         else if (periods.Text == Properties.Resources.Month)
                         {
@@ -112,7 +112,7 @@ namespace drasara.controls
                 // The hidden ddLogtype box holds the active tab's name as set by the tab handlers.
                 // For any value not matched here no query runs and the export is hidden, so the
                 // earlier table of another log type is not exported.
-                if (ddLogtype.Text.ToString() == Properties.Resources.ScanLogs)
+                if (ddLogtype.Text == Properties.Resources.ScanLogs)
                 {
                     // BETWEEN is inclusive at both ends, and zero-padded yyyy-MM-dd strings sort
                     // in date order, so whole days from FROM_DATE through END_DATE match. The
@@ -133,7 +133,7 @@ namespace drasara.controls
                         btn_borderexport.Visibility = Visibility.Hidden;
                     }
                 }
-                else if (ddLogtype.Text.ToString() == Properties.Resources.VirusLogs)
+                else if (ddLogtype.Text == Properties.Resources.VirusLogs)
                 {
                     // Virus logs are listed oldest first, while scan and settings logs are listed
                     // newest first.
@@ -149,7 +149,7 @@ namespace drasara.controls
                         btn_borderexport.Visibility = Visibility.Hidden;
                     }
                 }
-                else if (ddLogtype.Text.ToString() == Properties.Resources.SettingsLogs)
+                else if (ddLogtype.Text == Properties.Resources.SettingsLogs)
                 {
                     dataquery = SQL_data.GetDataTable("Select Type as Setting_Type,Createdon as Date from setting_logs where type<>'' and strftime('%Y-%m-%d', Createdon) between '" + FROM_DATE + "' and '" + END_DATE + "' order by strftime('%Y-%m-%d %H:%M:%S', Createdon) desc");
                     settinglogs_listview.DataContext = dataquery.DefaultView;
@@ -163,7 +163,7 @@ namespace drasara.controls
                         btn_borderexport.Visibility = Visibility.Hidden;
                     }
                 }
-                else if (ddLogtype.Text.ToString() == Properties.Resources.DeletedVirusLogs)
+                else if (ddLogtype.Text == Properties.Resources.DeletedVirusLogs)
                 {
                     // Deleted entries are grouped by scan type, not ordered by date.
                     dataquery = SQL_data.GetDataTable("Select Scan_type,File_Name as File,Delete_date as Date_Time,File_location from Virus_Delete_logs where strftime('%Y-%m-%d', Delete_date) between '" + FROM_DATE + "' and '" + END_DATE + "' order by Scan_type asc");
@@ -203,7 +203,6 @@ namespace drasara.controls
         }
         private void btn_export_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            int index = 0;
             System.Windows.Forms.SaveFileDialog saveFileDialog = new System.Windows.Forms.SaveFileDialog();
             // The content is tab-separated text; the .xls extension only lets spreadsheet programs
             // open it.
@@ -237,8 +236,7 @@ namespace drasara.controls
         public static void WriteDataToFile(DataTable submittedDataTable, string submittedFilePath)
         {
             int index = 0;
-            StreamWriter textWriter = null;
-            textWriter = new StreamWriter(submittedFilePath, false);
+            StreamWriter textWriter = new StreamWriter(submittedFilePath, false);
             try
             {
                 // The loop stops one short, leaving index on the last column so it can be written

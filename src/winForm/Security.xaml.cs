@@ -141,27 +141,23 @@ namespace drasara.winForm
         {
             try
             {
-                string str;
                 if (pwdtxt.Password == "")
                 {
-                    str = msgboxnotice.ShowBox(Properties.Resources.Warning, Properties.Resources.PleaseEnter + Properties.Resources.Password);
+                    msgboxnotice.ShowBox(Properties.Resources.Warning, Properties.Resources.PleaseEnter + Properties.Resources.Password);
                 }
                 else {
                     if (!(userdetails.Rows.Count > 0))
                     {
                         if (pwdtxt.Password != pwdcontxt.Password)
                         {
-                            str = msgboxnotice.ShowBox(Properties.Resources.Warning, Properties.Resources.Passwordandconfirmpassworddoesnotmatch);
+                            msgboxnotice.ShowBox(Properties.Resources.Warning, Properties.Resources.Passwordandconfirmpassworddoesnotmatch);
                             return;
                         }
                         else
                         {
                             
-                            Dictionary<string, string> pairs = new Dictionary<string, string>();
-                            string pwd = EncryptStrings.HashPassword(pwdtxt.Password.ToString());
-                            string cnfpwd = EncryptStrings.HashPassword(pwdcontxt.Password.ToString());
-                            pairs.Add("password", pwd.ToString());
-                            pairs.Add("cnf_password", cnfpwd.ToString());
+                            string pwd = EncryptStrings.HashPassword(pwdtxt.Password);
+                            string cnfpwd = EncryptStrings.HashPassword(pwdcontxt.Password);
                             string q = "";
                             q = q + ";Insert into user_details(password,cnf_password) values('" + pwd.Replace("'", "''") + "','" + cnfpwd.Replace("'", "''") + "')";
                             string del_query = "delete from user_details;VACUUM;";
@@ -170,12 +166,12 @@ namespace drasara.winForm
                             
                             if (nQuery >= 0)
                             {
-                                str = msgboxnotice.ShowBox("", Properties.Resources.PasswordCreateSuccessfully);
+                                msgboxnotice.ShowBox("", Properties.Resources.PasswordCreateSuccessfully);
                                 matchPass();
                             }
                             else
                             {
-                                str = msgboxnotice.ShowBox(Properties.Resources.Warning, Properties.Resources.passwordstring3);
+                                msgboxnotice.ShowBox(Properties.Resources.Warning, Properties.Resources.passwordstring3);
                                 return;
                             }
                             this.Close();
@@ -184,22 +180,22 @@ namespace drasara.winForm
                     }
                     else if (userdetails.Rows.Count > 0 && txtBPwd.Text == Properties.Resources.EnterPassword)
                     {
-                        string pwd = EncryptStrings.Encrypt(pwdtxt.Password.ToString(), "ENCRYPTION_KEY_PLACEHOLDER");
+                        string pwd = EncryptStrings.Encrypt(pwdtxt.Password, "ENCRYPTION_KEY_PLACEHOLDER");
                         DataTable encryptedmatch = new DataTable();
                         // A password stored encrypted, before passwords were hashed, is still found
                         // by its encryption, and is stored hashed from then on.
                         encryptedmatch = SQL_opt.operation_Select("select * from user_details where password='" + pwd.Replace("'", "''") + "'");
                         if (encryptedmatch.Rows.Count > 0)
                         {
-                            SQL_data.ExecuteNonQuery("update User_details set password=@p0,cnf_password=@p0", EncryptStrings.HashPassword(pwdtxt.Password.ToString()));
+                            SQL_data.ExecuteNonQuery("update User_details set password=@p0,cnf_password=@p0", EncryptStrings.HashPassword(pwdtxt.Password));
                         }
-                        if (encryptedmatch.Rows.Count > 0 || EncryptStrings.VerifyPassword(pwdtxt.Password.ToString(), userdetails.Rows[0]["password"].ToString()))
+                        if (encryptedmatch.Rows.Count > 0 || EncryptStrings.VerifyPassword(pwdtxt.Password, userdetails.Rows[0]["password"].ToString()))
                         {
                             matchPass();
                         }
                         else
                         {
-                            str = msgboxnotice.ShowBox(Properties.Resources.Warning, Properties.Resources.Entervalidpassword);
+                            msgboxnotice.ShowBox(Properties.Resources.Warning, Properties.Resources.Entervalidpassword);
                             return;
                         }
                     }
@@ -207,25 +203,22 @@ namespace drasara.winForm
                     {
                         if (pwdtxt.Password != pwdcontxt.Password)
                         {
-                            str = msgboxnotice.ShowBox(Properties.Resources.Warning, Properties.Resources.Passwordandconfirmpassworddoesnotmatch);
+                            msgboxnotice.ShowBox(Properties.Resources.Warning, Properties.Resources.Passwordandconfirmpassworddoesnotmatch);
                             return;
                         }
                         else
                         {
                             
                             Dictionary<string, string> pairs = new Dictionary<string, string>();
-                            string pwd = EncryptStrings.HashPassword(pwdtxt.Password.ToString());
-                            string cnfpwd = EncryptStrings.HashPassword(pwdcontxt.Password.ToString());
+                            string pwd = EncryptStrings.HashPassword(pwdtxt.Password);
+                            string cnfpwd = EncryptStrings.HashPassword(pwdcontxt.Password);
                            
-                            pairs.Add("password", pwd.ToString());
-                            pairs.Add("cnf_password", cnfpwd.ToString());
+                            pairs.Add("password", pwd);
+                            pairs.Add("cnf_password", cnfpwd);
                             string q = "";
                            
                             for (int i = 0; i < pairs.Count; i++)
                             {
-                                KeyValuePair<string, string> pair1 = pairs.ElementAt(i);
-                                string paswd = pwd;
-                                string cnfpasd = cnfpwd;
                                 q = q + ";" +
                                 "update User_details set password='" + pwd.Replace("'", "''") + "',cnf_password='" + cnfpwd.Replace("'", "''") + "'";
                             }
@@ -234,12 +227,12 @@ namespace drasara.winForm
                             if (nQuery >= 0)
                             {
                                 
-                                str = msgboxnotice.ShowBox("", Properties.Resources.PasswordCreateSuccessfully);
+                                msgboxnotice.ShowBox("", Properties.Resources.PasswordCreateSuccessfully);
                                 matchPass();
                             }
                             else
                             {
-                                str = msgboxnotice.ShowBox(Properties.Resources.Warning, Properties.Resources.SomeerroroccuredPleasetryagain);
+                                msgboxnotice.ShowBox(Properties.Resources.Warning, Properties.Resources.SomeerroroccuredPleasetryagain);
                                 return;
                             }
                             this.Close();

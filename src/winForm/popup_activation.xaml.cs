@@ -46,7 +46,7 @@ namespace drasara.winForm
             }
             else
             {
-                if (demoscan.ToString() == "0")
+                if (demoscan == "0")
                 {
                     txtwarning.Text = Properties.Resources.PopupSystemStatus;
                     // Example: error 5 gives "5", two spaces, then the resource text.
@@ -115,10 +115,9 @@ namespace drasara.winForm
             var win = (MainWindow)Application.Current.MainWindow;
             win.grdopa.Visibility = Visibility.Collapsed; 
             Close();
-            var win1 = (MainWindow)Application.Current.MainWindow; 
             var view_scan = new viewScan("QuickScan");
             Othersettings.loadControl(view_scan);
-            win1.setmainmenu("scan");
+            win.setmainmenu("scan");
              
         }
 

@@ -38,7 +38,7 @@ namespace drasara.winForm
         /// Only a path containing bin\Debug is redirected to images. Any other install path is kept
         /// unchanged.
         /// </summary>
-        String assemblyPath = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetEntryAssembly().Location).ToString().Replace(@"bin\Debug", @"images");
+        String assemblyPath = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetEntryAssembly().Location).Replace(@"bin\Debug", @"images");
         /// <summary>
         /// This number does two jobs. It is the free-fix cap in the demo and the count test() waits
         /// on.
@@ -66,7 +66,7 @@ namespace drasara.winForm
             {
                 Dispatcher.Invoke(new Action(() =>
                 {
-                    progressnew.Value = Convert.ToDouble(value);
+                    progressnew.Value = value;
                 }));
             }
         }
@@ -77,7 +77,7 @@ namespace drasara.winForm
         /// </summary>
         public string deletevirus
         {
-            get { return txtendpoint.Text.ToString(); }
+            get { return txtendpoint.Text; }
             set
             {
                 Dispatcher.Invoke(new Action(() =>
@@ -93,7 +93,7 @@ namespace drasara.winForm
         /// </summary>
         public string progress_percentage
         {
-            get { return txtper.Text.ToString(); }
+            get { return txtper.Text; }
             set
             {
                 Dispatcher.Invoke(new Action(() =>
@@ -156,7 +156,7 @@ namespace drasara.winForm
                         // Opening for write under LocalMachine returns null when the key is
                         // absent, and the timestamp is then skipped. Any exception here also skips
                         // the table wipe.
-                        keynew = Registry.LocalMachine.OpenSubKey(@"Software\Garrozo\Advanced Antimalware Pro", true);
+                        keynew = Registry.LocalMachine.OpenSubKey(SplashWindow.ProductKey, true);
                         if (keynew != null)
                         {
                             keynew.SetValue("cleanstatus", DateTime.Now.ToString());
@@ -167,7 +167,7 @@ namespace drasara.winForm
                         if (selcteditemsall == "Yes")
                         {
                             selcteditemsall = "";
-                            int ttttgh = SQL_data.ExecuteNonQuery("Delete from Error_Details");
+                            SQL_data.ExecuteNonQuery("Delete from Error_Details");
                         }
                     }
                     catch
@@ -380,7 +380,6 @@ namespace drasara.winForm
                 }
                 catch { }
                 DataTable dt2;
-                DataRow dr;
                 DataTable dt3;
                 DataView myDataView;
                 try
@@ -388,9 +387,8 @@ namespace drasara.winForm
                     dt2 = SQL_data.GetDataTable("SELECT id,Name,Root as Path,Key,createdon,errortype FROM Error_Details where key!='Registry' and key!='Virus' order by errortype asc");
                     if (dt2.Rows.Count > 0)
                     {
-                        foreach (DataRow dr1 in dt2.Rows)
+                        foreach (DataRow dr in dt2.Rows)
                         {
-                            dr = dr1;
                             // Rows other than registry and archive-entry (Virus) rows get an empty
                             // Type and an empty extract.
                             dt.Rows.Add(new object[] { dr["id"], dr["Name"], dr["Path"], "", dr["Key"], dr["createdon"], "", dr["errortype"] });
@@ -403,9 +401,8 @@ namespace drasara.winForm
                     dt3 = SQL_data.GetDataTable("SELECT id, Name,root as Type,key,value as Path,createdon,extract,errortype FROM Error_Details where key='Virus'");
                     if (dt3.Rows.Count > 0)
                     {
-                        foreach (DataRow dr1 in dt3.Rows)
+                        foreach (DataRow dr in dt3.Rows)
                         {
-                            dr = dr1;
                             // For these rows the stored value fills Name, Root fills Path, Type is
                             // empty and Key is "Virus". Only seven values are given, so errortype
                             // is left null.
@@ -505,7 +502,7 @@ namespace drasara.winForm
                             quaryrdel = "delete from Error_details where value='" + nameq.Replace("'", "''") + "'";
                             // The log date gets a fixed fractional-seconds suffix after the
                             // second.
-                            Int32 kk = SQL_data.ExecuteNonQuery("Insert into Virus_delete_logs(File_Name,File_Location,Delete_date,Scan_type) values('"+namek.Replace("'", "''")+"','"+name.Replace("'", "''")+"','"+(DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss")+".123123").ToString()+"','"+typevirus.Replace("'", "''")+"')"); 
+                            SQL_data.ExecuteNonQuery("Insert into Virus_delete_logs(File_Name,File_Location,Delete_date,Scan_type) values('"+namek.Replace("'", "''")+"','"+name.Replace("'", "''")+"','"+DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss")+".123123"+"','"+typevirus.Replace("'", "''")+"')"); 
                             quaryrdel = quaryrdel + ";";
                             Int32 k = SQL_data.ExecuteNonQuery(quaryrdel);
                             if (k >= 0)
