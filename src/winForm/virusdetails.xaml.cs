@@ -504,10 +504,7 @@ namespace drasara.winForm
                             // second.
                             SQL_data.ExecuteNonQuery("Insert into Virus_delete_logs(File_Name,File_Location,Delete_date,Scan_type) values('"+namek.Replace("'", "''")+"','"+name.Replace("'", "''")+"','"+DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss")+".123123"+"','"+typevirus.Replace("'", "''")+"')"); 
                             quaryrdel = quaryrdel + ";";
-                            Int32 k = SQL_data.ExecuteNonQuery(quaryrdel);
-                            if (k >= 0)
-                            {
-                            }
+                            SQL_data.ExecuteNonQuery(quaryrdel);
                         }
                     }
                     catch (Exception e)
