@@ -95,7 +95,7 @@ namespace drasara
                     {
                         Othersettings.App_Sign_version = drasara.Implementation.Scan.tbl_software_settings.Rows[0]["Signature_version"].ToString();
                         Othersettings.App_Soft_version = drasara.Implementation.Scan.tbl_software_settings.Rows[0]["Soft_Version"].ToString();
-                        Othersettings.tollfreno = drasara.Implementation.Scan.tbl_software_settings.Rows[0]["Toolfreeno"].ToString();
+                        Othersettings.tollfreeno = drasara.Implementation.Scan.tbl_software_settings.Rows[0]["Toolfreeno"].ToString();
                         Othersettings.versions = "Version " + Othersettings.App_Soft_version;
                         Othersettings.soft_set_id = drasara.Implementation.Scan.tbl_software_settings.Rows[0]["sign_web_id"].ToString();
                     }

@@ -11,7 +11,7 @@ namespace drasara.Implementation
     {
         public static string App_Sign_version = "";
         public static string App_Soft_version = "";
-        public static string tollfreno = "";
+        public static string tollfreeno = "";
         public static string versions = "";
         public static string soft_set_id = "";
         public static string firstscanstatus = "";
